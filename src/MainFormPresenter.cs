@@ -321,10 +321,10 @@ namespace Mars.quariVia.PhotoProcessor.Gui
 	
 				if (destination is FileCaptureDestination)
 				{	
-					// browser.Path is treated as a URI; AbsolutePath keeps only its path part and
+					// browser.Path is treated as a URI; LocalPath keeps its unescaped path part and
 					// GetFullPath turns it into a local directory path for writing results next to
 					// the sources.
-					var path = Path.GetFullPath(new Uri(browser.Path).AbsolutePath);
+					var path = Path.GetFullPath(new Uri(browser.Path).LocalPath);
 
 					//Destination can be in folder, which was at source step.  
 					var processedFilesDestination = 

@@ -91,7 +91,7 @@ namespace Mars.quariVia.PhotoProcessor.Gui.Browser
             fileView.BeginUpdate();
             thumbnailRetriever.Clear();
             fileView.SelectedIndices.Clear();
-            fileView.Clear();
+            fileView.Columns.Clear();
             imageCache.Reset();
             var folder = cmbFolder.SelectedFolder;
             IComparer<ShellItem> comparer = new ShellItemComparer();

@@ -45,21 +45,21 @@ namespace Mars.quariVia.PhotoProcessor.Gui.Services
 		    canceled = false;
 			Worker worker = CreateWorker(files, target);
 
+		    // Disposed when the batch ends, so repeated batches don't stack cancel handlers.
+		    var cancelSubscription = Observable.FromEventPattern(
+		        h => ProgressForm.Canceled += h,
+		        h => ProgressForm.Canceled -= h)
+		        .Subscribe(_ => OnCancelRequest());
+
 		    var task = new Task(
 		        () =>
 		        {
 		            Languages.AdjustCurrentThreadCulture();
 		            
                     worker.Execute();
+		            cancelSubscription.Dispose();
 		            OnCompleted(!canceled, files.Length, worker);
 		        });
-
-		    // A new subscription is added on every call and never disposed, so repeated batches
-		    // stack cancel handlers.
-		    Observable.FromEventPattern(
-		        h => ProgressForm.Canceled += h,
-		        h => ProgressForm.Canceled -= h)
-		        .Subscribe(_ => OnCancelRequest());
 
 		    // Shown before the task starts so progress calls from the worker always find the form
 		    // visible.
@@ -96,7 +96,7 @@ namespace Mars.quariVia.PhotoProcessor.Gui.Services
 			var parameters = new Worker.Parameters(
 				files,
 				target,
-				Settings.Default.DestinationUnprocessed,
+				Settings.Default.MoveUnprocessed ? Settings.Default.DestinationUnprocessed : null,
 				Settings.Default.Remove, 
 				Settings.Default.RemoveToRecycle);
 			var worker = new Worker(parameters, this, imageConverter, FileSystem);
@@ -116,9 +116,9 @@ namespace Mars.quariVia.PhotoProcessor.Gui.Services
 			worker.FileProcessing +=(obj, args) =>
 			                        Observable.Start(() => ProgressForm.SetText(string.Format(Resources.ProgressFileCount, args.Data, files.Length)), UIScheduler).First();
 
-			// Data looks one-based here, so file 1 of 3 sets the bar to 0 and the last file to 2.
+			// Data is one-based, so the last file fills the bar.
 			worker.FileProcessed +=
-				(obj, args) => Observable.Start(() => ProgressForm.SetProgress(args.Data - 1), UIScheduler).First();
+				(obj, args) => Observable.Start(() => ProgressForm.SetProgress(args.Data), UIScheduler).First();
 
 			worker.FileError += (obj, args) =>
 				{

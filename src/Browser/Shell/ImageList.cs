@@ -57,3 +57,50 @@ namespace Mars.quariVia.PhotoProcessor.Gui.Browser.Shell
 		ILS_ALPHA = 0x00000008,
 	}
 }
+
+namespace Mars.quariVia.PhotoProcessor.Gui.Browser.Shell
+{
+	using System.Drawing;
+	using System.Runtime.InteropServices;
+
+	/// <summary>
+	/// One of the shell's system image lists, whose icons go by system image index. It needs the
+	/// Windows shell: elsewhere making it throws.
+	/// </summary>
+	public class SystemImageList
+	{
+		private static readonly Guid IID_IImageList = new Guid("46EB5926-582E-4017-9FDF-E8998DAA0950");
+
+		private static SystemImageList jumboImageList;
+
+		private readonly IntPtr handle;
+
+		private SystemImageList(SysImageListSize size)
+		{
+			var iid = IID_IImageList;
+			Marshal.ThrowExceptionForHR(SHGetImageList((int)size, ref iid, out handle));
+		}
+
+		public static SystemImageList JumboImageList
+		{
+			get { return jumboImageList ?? (jumboImageList = new SystemImageList(SysImageListSize.Jumbo)); }
+		}
+
+		public Bitmap Icon(int index)
+		{
+			using (var icon = System.Drawing.Icon.FromHandle(ImageList_GetIcon(handle, index, (int)ImageListDrawItemConstants.ILD_TRANSPARENT)))
+			{
+				return icon.ToBitmap();
+			}
+		}
+
+		/// <summary>
+		/// The IImageList that it gives is also the list's HIMAGELIST.
+		/// </summary>
+		[DllImport("shell32.dll", EntryPoint = "#727")]
+		private static extern int SHGetImageList(int iImageList, ref Guid riid, out IntPtr ppv);
+
+		[DllImport("comctl32.dll")]
+		private static extern IntPtr ImageList_GetIcon(IntPtr himl, int i, int flags);
+	}
+}

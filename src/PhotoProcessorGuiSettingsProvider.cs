@@ -1,0 +1,11 @@
+using System.Configuration;
+
+namespace Mars.quariVia.PhotoProcessor.Gui
+{
+    /// <summary>
+    /// Keeps the program's settings in the user's local settings file.
+    /// </summary>
+    public class PhotoProcessorGuiSettingsProvider : LocalFileSettingsProvider
+    {
+    }
+}
