@@ -1,5 +1,7 @@
+using System;
 using System.ComponentModel;
 using System.Configuration;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace Mars.Common.Options
@@ -25,13 +27,43 @@ namespace Mars.Common.Options
 
         public Control CreateControl()
         {
-            var grid = new PropertyGrid { Dock = DockStyle.Fill, ToolbarVisible = false, PropertySort = PropertySort.NoSort };
-            if (Category != null)
+            return new PropertyGrid
             {
-                grid.BrowsableAttributes = new AttributeCollection(BrowsableAttribute.Yes, new CategoryAttribute(Category));
+                Dock = DockStyle.Fill,
+                ToolbarVisible = false,
+                PropertySort = PropertySort.NoSort,
+                SelectedObject = Category == null ? (object)Settings : new CategoryView(this)
+            };
+        }
+
+        /// <summary>
+        /// The settings as the grid sees them, with the page's category only (under Mono the grid
+        /// leaves its own BrowsableAttributes filter unused).
+        /// </summary>
+        private class CategoryView : CustomTypeDescriptor
+        {
+            private readonly OptionsPage page;
+
+            public CategoryView(OptionsPage page) : base(TypeDescriptor.GetProvider(page.Settings).GetTypeDescriptor(page.Settings))
+            {
+                this.page = page;
             }
-            grid.SelectedObject = Settings;
-            return grid;
+
+            public override PropertyDescriptorCollection GetProperties()
+            {
+                return GetProperties(null);
+            }
+
+            public override PropertyDescriptorCollection GetProperties(Attribute[] attributes)
+            {
+                return new PropertyDescriptorCollection(base.GetProperties(attributes).Cast<PropertyDescriptor>()
+                    .Where(property => property.Category == page.Category).ToArray());
+            }
+
+            public override object GetPropertyOwner(PropertyDescriptor property)
+            {
+                return page.Settings;
+            }
         }
     }
 }

@@ -1,6 +1,8 @@
 using System;
+using System.ComponentModel;
 using System.Drawing;
 using System.Linq.Expressions;
+using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.VisualBasic.FileIO;
 
@@ -14,13 +16,26 @@ namespace Mars.Common.Tools
     public static class BindingExtensions
     {
         /// <summary>
-        /// One-way binding: the source's value goes to the control, never back.
+        /// One-way binding: the source's value goes to the control now and whenever the source
+        /// tells of its change, never back. (Mono's own Binding leaves INotifyPropertyChanged
+        /// unheard.)
         /// </summary>
         public static void AddBinding<TControl, TSource, TValue>(this TControl control, Expression<Func<TControl, TValue>> controlProperty,
-            TSource source, Expression<Func<TSource, TValue>> sourceProperty) where TControl : Control
+            TSource source, Expression<Func<TSource, TValue>> sourceProperty) where TControl : Control where TSource : INotifyPropertyChanged
         {
-            control.DataBindings.Add(((MemberExpression)controlProperty.Body).Member.Name, source,
-                ((MemberExpression)sourceProperty.Body).Member.Name, false, DataSourceUpdateMode.Never);
+            var property = (PropertyInfo)((MemberExpression)controlProperty.Body).Member;
+            var name = ((MemberExpression)sourceProperty.Body).Member.Name;
+            var read = sourceProperty.Compile();
+            PropertyChangedEventHandler push = (s, e) =>
+            {
+                if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == name)
+                {
+                    property.SetValue(control, read(source));
+                }
+            };
+            push(source, new PropertyChangedEventArgs(name));
+            source.PropertyChanged += push;
+            control.Disposed += (s, e) => source.PropertyChanged -= push;
         }
     }
 

@@ -120,6 +120,7 @@ namespace Mars.quariVia.PhotoProcessor.Gui.Properties {
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("shell:///Personal")]
+        [global::System.ComponentModel.BrowsableAttribute(false)]
         [global::System.Configuration.SettingsProviderAttribute(typeof(global::Mars.quariVia.PhotoProcessor.Gui.PhotoProcessorGuiSettingsProvider))]
         public string Path {
             get {

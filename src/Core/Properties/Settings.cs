@@ -7,6 +7,7 @@ namespace Mars.quariVia.Core.Properties
     /// <summary>
     /// The core's settings; the options pages show the Interface and Processing categories.
     /// </summary>
+    [SettingsProvider(typeof(CoreSettingsProvider))]
     public sealed class Settings : ApplicationSettingsBase
     {
         public static Settings Default { get; } = (Settings)Synchronized(new Settings());

@@ -124,7 +124,6 @@ namespace Mars.quariVia.Core.UI
 
         protected virtual void ApplySettings()
         {
-            Settings.Default.Reload();
             FixCaptureButtonsText();
             UpdateInterface();
         }
