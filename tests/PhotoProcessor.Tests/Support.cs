@@ -127,9 +127,12 @@ namespace PhotoProcessor.Tests
 
         private bool CoreBusy => Find<Mars.quariVia.PhotoProcessor.Gui.Controls.ProgressForm>().Visible;
 
-        public static void Press(Control control, Keys key)
+        /// <summary>
+        /// Calls a control's protected On... method, as a key press or double-click does.
+        /// </summary>
+        public static void Raise(Control control, string method, EventArgs e)
         {
-            typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { new KeyEventArgs(key) });
+            control.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { e });
         }
 
         /// <summary>
