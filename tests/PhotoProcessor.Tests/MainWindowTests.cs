@@ -13,7 +13,7 @@ namespace PhotoProcessor.Tests
             {
                 var menus = window.Form.MainMenuStrip.Items.OfType<ToolStripMenuItem>().Select(i => i.Text ?? "").ToArray();
                 Assert.Equal(new[] { "&File", "&Capture", "&Admin", "" }, menus);
-                Assert.Equal("Help", window.MenuItem("Help").ToolTipText);
+                Assert.Equal("Help", window.Form.MainMenuStrip.Items[4].ToolTipText);
                 var buttons = window.Find<Mars.quariVia.Core.UI.CommandsPanel>().Controls.Cast<Control>().Select(b => b.Text);
                 Assert.Equal(new[] { "Capture to TWAIN", "Capture to file", "Capture to clipboard", "Processing settings", "Profile", "Close" }, buttons);
             }

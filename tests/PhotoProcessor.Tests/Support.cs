@@ -77,9 +77,9 @@ namespace PhotoProcessor.Tests
 
         public ListView List => Find<ListView>();
 
-        public Button Button(string text) => Find<Button>(b => b.Text == text);
+        public Button Button(string text) => Find<Button>(b => b.Text == text && b.Visible);
 
-        public ToolStripMenuItem MenuItem(string text) => MenuItems(Form.MainMenuStrip.Items).First(i => i.Text == text || i.ToolTipText == text);
+        public ToolStripMenuItem MenuItem(string text) => MenuItems(Form.MainMenuStrip.Items).First(i => i.Text == text);
 
         public string[] Rows => Enumerable.Range(0, List.VirtualListSize).Select(i => List.Items[i].Text).ToArray();
 
@@ -164,6 +164,8 @@ namespace PhotoProcessor.Tests
                 ((Button)dialog.AcceptButton).PerformClick();
             });
         }
+
+        public string LastMessage => Messaging.Messages.Last();
 
         public static void Pump(Func<bool> done)
         {
