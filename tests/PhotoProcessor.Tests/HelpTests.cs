@@ -16,11 +16,15 @@ namespace PhotoProcessor.Tests
         {
             using (var window = new Window())
             {
+                TextBox text = null;
+                Window.OnDialog(dialog =>
+                {
+                    text = Window.All(dialog).OfType<TextBox>().Single();
+                    ((Button)dialog.CancelButton).PerformClick();
+                });
                 window.MenuItem("Help").PerformClick();
-                var text = Window.All(Application.OpenForms.Cast<Form>().Last()).OfType<TextBox>().Single();
                 Assert.True(text.ReadOnly);
                 Assert.StartsWith("Photo Processor crops the photos", text.Text);
-                text.FindForm().Close();
                 window.MenuItem("About...").PerformClick();
                 Assert.Matches("^Photo Processor\nVersion 1\\.0\\.0\\.0\nDemo mode", window.LastMessage);
             }

@@ -21,9 +21,14 @@ namespace Mars.quariVia.Core.Services
 
         public void ShowHelpContent()
         {
-            var form = new Form { Text = Resources.Main_Help, ClientSize = new System.Drawing.Size(480, 360) };
-            form.Controls.Add(new TextBox { Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Vertical, Dock = DockStyle.Fill, Text = Resources.HelpText.Replace("\n", "\r\n") });
-            form.Show();
+            using (var form = new Form { Text = Resources.Main_Help, ClientSize = new System.Drawing.Size(480, 360), StartPosition = FormStartPosition.CenterParent, ShowInTaskbar = false })
+            {
+                var close = new Button { Text = "Close", DialogResult = DialogResult.Cancel, Dock = DockStyle.Bottom };
+                form.Controls.Add(new TextBox { Multiline = true, ReadOnly = true, TabStop = false, ScrollBars = ScrollBars.Vertical, Dock = DockStyle.Fill, Text = Resources.HelpText.Replace("\n", "\r\n") });
+                form.Controls.Add(close);
+                form.CancelButton = close;
+                form.ShowDialog();
+            }
         }
 
         /// <summary>
