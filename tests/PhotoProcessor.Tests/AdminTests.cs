@@ -83,7 +83,7 @@ namespace PhotoProcessor.Tests
                     listed = list.Items.Cast<string>().ToArray();
                     list.SelectedIndex = 0;
                     Window.All(dialog).OfType<Button>().First(b => b.Text == "Delete").PerformClick();
-                    dialog.Close();
+                    ((Button)dialog.CancelButton).PerformClick();
                 });
                 window.MenuItem("Profile manager...").PerformClick();
                 Assert.Equal(new[] { "p1" }, listed);

@@ -376,8 +376,9 @@ namespace Mars.quariVia.Core.UI
                         list.Items.Remove(list.SelectedItem);
                     }
                 };
-                form.Controls.Add(list);
-                form.Controls.Add(delete);
+                var close = new Button { Text = "Close", DialogResult = DialogResult.Cancel, Dock = DockStyle.Bottom };
+                form.Controls.AddRange(new Control[] { list, delete, close });
+                form.CancelButton = close;
                 form.ShowDialog(mainForm);
             }
         }

@@ -47,12 +47,12 @@ namespace Mars.quariVia.Core.UI
         /// </summary>
         public static string Ask(string title, bool password)
         {
-            using (var form = new Form { Text = title, ClientSize = new Size(300, 72), FormBorderStyle = FormBorderStyle.FixedDialog, StartPosition = FormStartPosition.CenterParent, MinimizeBox = false, MaximizeBox = false, ShowInTaskbar = false })
+            using (var form = new Form { Text = title, ClientSize = new Size(300, 96), FormBorderStyle = FormBorderStyle.FixedDialog, StartPosition = FormStartPosition.CenterParent, MinimizeBox = false, MaximizeBox = false, ShowInTaskbar = false })
             {
-                var box = new TextBox { Location = new Point(12, 12), Width = 276, UseSystemPasswordChar = password };
-                var ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Location = new Point(132, 40) };
-                var cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Location = new Point(213, 40) };
-                form.Controls.AddRange(new Control[] { box, ok, cancel });
+                var box = new TextBox { Location = new Point(12, 34), Width = 276, UseSystemPasswordChar = password };
+                var ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Location = new Point(132, 64) };
+                var cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Location = new Point(213, 64) };
+                form.Controls.AddRange(new Control[] { new Label { Text = title.Replace("&", "").TrimEnd('.'), Location = new Point(12, 12), AutoSize = true }, box, ok, cancel });
                 form.AcceptButton = ok;
                 form.CancelButton = cancel;
                 return form.ShowDialog() == DialogResult.OK ? box.Text : null;
