@@ -89,7 +89,7 @@ namespace GongSolutions.Shell
 
         public override string ToString()
         {
-            return new Uri(FileSystemPath).AbsoluteUri;
+            return new Uri(new Uri("file:///"), FileSystemPath).AbsoluteUri;
         }
     }
 }
