@@ -26,6 +26,8 @@ namespace Mars.quariVia.Core.Options
     /// </summary>
     public class OptionsService : IService
     {
+        public const string LockedMessage = "The settings are blocked by the administrator.";
+
         private readonly IMessagingService messagingService;
         private List<OptionsPage> pages;
 
@@ -44,7 +46,7 @@ namespace Mars.quariVia.Core.Options
         {
             if (Settings.Default.Locked)
             {
-                messagingService.Exclamation("The settings are blocked by the administrator.");
+                messagingService.Exclamation(LockedMessage);
                 return;
             }
 

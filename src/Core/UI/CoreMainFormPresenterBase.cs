@@ -204,7 +204,7 @@ namespace Mars.quariVia.Core.UI
         {
             if (Settings.Default.Locked)
             {
-                MessagingService.Exclamation("The settings are blocked by the administrator.");
+                MessagingService.Exclamation(OptionsService.LockedMessage);
             }
             return !Settings.Default.Locked;
         }
