@@ -62,7 +62,6 @@ namespace Mars.quariVia.Core.UI
             mainForm.MainMenuStrip = mainForm.MainMenu;
             mainForm.Controls.AddRange(new Control[] { mainPanel, commandsPanel, mainForm.MainMenu });
             BuildMainMenu();
-            FixCaptureButtonsText();
 
             mainForm.Load += (s, e) =>
             {
@@ -272,14 +271,19 @@ namespace Mars.quariVia.Core.UI
 
         #region Profiles
 
+        private static string ProfileFolder
+        {
+            get { return Directory.CreateDirectory(Path.Combine(AppFolders.Data, "Profiles")).FullName; }
+        }
+
         private static string ProfileFile(string name)
         {
-            return Path.Combine(Directory.CreateDirectory(Path.Combine(AppFolders.Data, "Profiles")).FullName, name + ".profile");
+            return Path.Combine(ProfileFolder, name + ".profile");
         }
 
         private static IEnumerable<string> ProfileNames
         {
-            get { return Directory.GetFiles(Path.GetDirectoryName(ProfileFile("")), "*.profile").Select(Path.GetFileNameWithoutExtension).OrderBy(name => name); }
+            get { return Directory.GetFiles(ProfileFolder, "*.profile").Select(Path.GetFileNameWithoutExtension).OrderBy(name => name); }
         }
 
         /// <summary>
