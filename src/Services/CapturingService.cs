@@ -58,7 +58,7 @@ namespace Mars.quariVia.PhotoProcessor.Gui.Services
 		            
                     worker.Execute();
 		            cancelSubscription.Dispose();
-		            OnCompleted(!canceled, files.Length, worker);
+		            Observable.Start(() => OnCompleted(!canceled, files.Length, worker), UIScheduler).First();
 		        });
 
 		    // Shown before the task starts so progress calls from the worker always find the form
@@ -72,7 +72,7 @@ namespace Mars.quariVia.PhotoProcessor.Gui.Services
 		}
 
 		/// <summary>
-		/// Runs on the worker thread; success is false once the user confirmed a cancel.
+		/// Runs on the UI thread; success is false once the user confirmed a cancel.
 		/// </summary>
 		private void OnCompleted(bool success, int filesCount, Worker worker)
 		{

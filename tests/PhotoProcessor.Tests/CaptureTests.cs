@@ -34,6 +34,7 @@ namespace PhotoProcessor.Tests
 
                 Assert.True(window.Completed);
                 Assert.Contains("2 files: 2 processed, 0 without a face, 0 canceled", window.Messaging.Messages.Last());
+                Assert.Equal(System.Threading.Thread.CurrentThread.ManagedThreadId, window.Messaging.InfoThread);
                 var bar = window.Find<ProgressForm>().progressBar;
                 Assert.Equal(new[] { 2, 2 }, new[] { bar.Value, bar.Maximum });
                 foreach (var name in new[] { "a.png", "b.png" })

@@ -24,8 +24,9 @@ namespace PhotoProcessor.Tests
     {
         public readonly List<string> Messages = new List<string>();
         public Func<string, bool> Answer = _ => true;
+        public int InfoThread;
 
-        public void Info(string message) { Add(message); }
+        public void Info(string message) { InfoThread = System.Threading.Thread.CurrentThread.ManagedThreadId; Add(message); }
         public void Exclamation(string message) { Add(message); }
         public void Error(string message) { Add(message); }
         public bool QuestionDialog(string message) { Add(message); return Answer(message); }
