@@ -116,7 +116,7 @@ namespace Mars.quariVia.PhotoProcessor
         /// </summary>
         private bool ProcessFile(string source)
         {
-            var output = Path.ChangeExtension(parameters.Target.GetFileName(source), converter.GetExtension(source));
+            var output = parameters.Target.GetFileName(Path.ChangeExtension(source, converter.GetExtension(source)));
             var inPlace = output == source;
             string error;
             try

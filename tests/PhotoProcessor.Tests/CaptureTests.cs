@@ -208,13 +208,13 @@ namespace PhotoProcessor.Tests
             var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png");
             using (var window = new Window("/twain", file))
             {
-                window.Photo("a.png", Color.White, Color.Black);
+                window.Photo("a.jpg", Color.White, Color.Black);
                 window.Photo("b.png", Color.White, Color.Black);
                 window.Open();
-                window.Select("a.png", "b.png");
+                window.Select("a.jpg", "b.png");
                 window.Run("Capture to TWAIN");
                 Assert.Equal("Please select exactly one image.", window.Messaging.Messages.Last());
-                window.Select("a.png");
+                window.Select("a.jpg");
                 window.Run("Capture to TWAIN");
                 Assert.Equal(new Size(45, 60), new Bitmap(file).Size);
             }
