@@ -245,6 +245,11 @@ namespace Mars.quariVia.PhotoProcessor.Gui.Browser
             {
                 components.Dispose();
             }
+            if (disposing)
+            {
+                thumbnailRetriever.Stop();
+                imageList.Dispose();
+            }
             base.Dispose(disposing);
         }
 

@@ -64,8 +64,12 @@ namespace Mars.quariVia.PhotoProcessor.Gui.Browser
             string extension = GetExtension(path);
             if (extension == ".lnk")
             {
-                // Shortcuts skip the system lookup and use image 0.
-                return new { imageIndex = 0, needThumbnail = false };
+                // Shortcuts skip the system lookup and use their own icon, keyed by path.
+                if (!imageList.Images.ContainsKey(path))
+                {
+                    imageList.Images.Add(path, shellItem.ShellIcon);
+                }
+                return new { imageIndex = imageList.Images.IndexOfKey(path), needThumbnail = false };
             }
 
             var sysIndex = shellItem.GetSystemImageListIndex(ShellIconType.ExtraLargeIcon, ShellIconFlags.OverlayIndex);
