@@ -81,23 +81,7 @@ namespace Mars.quariVia.Core.Services
             control.Location = new System.Drawing.Point((parent.Width - control.Width) / 2, (parent.Height - control.Height) / 2);
             control.Show();
             control.BringToFront();
-            return new Handle(control);
-        }
-
-        private class Handle : IDisposable
-        {
-            private Control control;
-
-            public Handle(Control control)
-            {
-                this.control = control;
-            }
-
-            public void Dispose()
-            {
-                var hidden = System.Threading.Interlocked.Exchange(ref control, null);
-                hidden?.Invoke((Action)hidden.Hide);
-            }
+            return System.Reactive.Disposables.Disposable.Create(control.Hide);
         }
     }
 
