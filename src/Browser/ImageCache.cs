@@ -30,14 +30,14 @@ namespace Mars.quariVia.PhotoProcessor.Gui.Browser
         public void RemoveImage(string imagePath)
         {
             // A missing key gives null, so a path with no cached image is a no-op.
-            var oldIamge = imageList.Images[imagePath];
-            if (oldIamge == null)
+            var oldImage = imageList.Images[imagePath];
+            if (oldImage == null)
             {
                 return;
             }
 
             imageList.Images.RemoveByKey(imagePath);
-            oldIamge.Dispose();
+            oldImage.Dispose();
         }
 
         /// <summary>
