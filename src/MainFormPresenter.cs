@@ -167,7 +167,7 @@ namespace Mars.quariVia.PhotoProcessor.Gui
 		
 		protected override List<ButtonInfo> GetButtons()
 		{
-			var buttons = new List<ButtonInfo>()
+			return new List<ButtonInfo>()
 			{
 				new ButtonInfo(Resources.Main_CaptureToTwain, 
 				               (s, e) => CaptureToTwain(),
@@ -219,8 +219,6 @@ namespace Mars.quariVia.PhotoProcessor.Gui
 				               		btnClose.VisibleChanged += (s, e) => commandsPanel.RepositionButtons();
 				               })
 			};
-			
-			return buttons;
 		}
 		
 		protected override void ApplySettings()
