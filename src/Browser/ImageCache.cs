@@ -52,12 +52,7 @@ namespace Mars.quariVia.PhotoProcessor.Gui.Browser
             if (!shellItem.IsFileSystem)
             {
                 key = shellItem.ParsingName;
-                if (!imageList.Images.ContainsKey(key))
-                {
-                    imageList.Images.Add(key, shellItem.ShellIcon);
-                }
-                var index = imageList.Images.IndexOfKey(key);
-                return new { imageIndex = index, needThumbnail = false };
+                return new { imageIndex = IndexOfShellIcon(key, shellItem), needThumbnail = false };
             }
 
             var path = shellItem.FileSystemPath;
@@ -65,11 +60,7 @@ namespace Mars.quariVia.PhotoProcessor.Gui.Browser
             if (extension == ".lnk")
             {
                 // Shortcuts skip the system lookup and use their own icon, keyed by path.
-                if (!imageList.Images.ContainsKey(path))
-                {
-                    imageList.Images.Add(path, shellItem.ShellIcon);
-                }
-                return new { imageIndex = imageList.Images.IndexOfKey(path), needThumbnail = false };
+                return new { imageIndex = IndexOfShellIcon(path, shellItem), needThumbnail = false };
             }
 
             var sysIndex = shellItem.GetSystemImageListIndex(ShellIconType.ExtraLargeIcon, ShellIconFlags.OverlayIndex);
@@ -104,6 +95,15 @@ namespace Mars.quariVia.PhotoProcessor.Gui.Browser
             var imageIndex = imageList.Images.IndexOfKey(key);
             var needThumbnail = GetNeedThumbnail(shellItem);
             return new { imageIndex, needThumbnail };
+        }
+
+        private int IndexOfShellIcon(string key, ShellItem shellItem)
+        {
+            if (!imageList.Images.ContainsKey(key))
+            {
+                imageList.Images.Add(key, shellItem.ShellIcon);
+            }
+            return imageList.Images.IndexOfKey(key);
         }
 
         private static bool GetNeedThumbnail(ShellItem shellItem)
